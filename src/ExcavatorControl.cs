@@ -405,7 +405,7 @@ public class ExcavatorLoaderControl : VehicleBehaviour
 		float armBucketAngle = GetRearBucketAngle(bucketPosition, currentArmPosition) - currentArmBucketAngle;
 		float minArmAngle = Mathf.Lerp(lowMinRearBucketAngle, highMinRearBucketAngle, currentArmPosition);
 		float maxArmAngle = Mathf.Lerp(lowMaxRearBucketAngle, highMaxRearBucketAngle, currentArmPosition);
-		bucketPosition += (diffAngle + armBucketAngle) / MathUtility.FastAbs(maxArmAngle - minArmAngle);
+		bucketPosition -= (diffAngle + armBucketAngle) / MathUtility.FastAbs(maxArmAngle - minArmAngle);
 	}
 }
 
