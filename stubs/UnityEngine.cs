@@ -128,10 +128,9 @@ public class GameObject
 		transform.gameObject = this;
 	}
 
-	public bool activeInHierarchy
-	{
-		get { return m_active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
-	}
+	public bool activeInHierarchy { get { return m_active && parentActive; } }
+
+	bool parentActive { get { return transform.parent == null || transform.parent.gameObject.activeInHierarchy; } }
 
 	internal IEnumerable<Component> components { get { return m_components; } }
 
@@ -161,8 +160,7 @@ public class GameObject
 	{
 		if (value == m_active) return;
 		m_active = value;
-		if (transform.parent == null || transform.parent.gameObject.activeInHierarchy)
-			HierarchyActivated(value);
+		if (parentActive) HierarchyActivated(value);
 	}
 
 	void HierarchyActivated(bool active)
