@@ -401,11 +401,11 @@ public class ExcavatorLoaderControl : VehicleBehaviour
 
 	void ApplyAutoLevellingBucketInput(ref float bucketPosition, float diffAngle, float previousArmPosition, float currentArmPosition)
 	{
-		float currentArmBucketAngle = GetRearBucketAngle(bucketPosition, previousArmPosition);
-		float armBucketAngle = GetRearBucketAngle(bucketPosition, currentArmPosition) - currentArmBucketAngle;
-		float minArmAngle = Mathf.Lerp(lowMinRearBucketAngle, highMinRearBucketAngle, currentArmPosition);
-		float maxArmAngle = Mathf.Lerp(lowMaxRearBucketAngle, highMaxRearBucketAngle, currentArmPosition);
-		bucketPosition -= (diffAngle + armBucketAngle) / MathUtility.FastAbs(maxArmAngle - minArmAngle);
+		float previousBucketAngle = GetRearBucketAngle(bucketPosition, previousArmPosition);
+		float bucketAngleDiff = GetRearBucketAngle(bucketPosition, currentArmPosition) - previousBucketAngle;
+		float minBucketAngle = Mathf.Lerp(lowMinRearBucketAngle, highMinRearBucketAngle, currentArmPosition);
+		float maxBucketAngle = Mathf.Lerp(lowMaxRearBucketAngle, highMaxRearBucketAngle, currentArmPosition);
+		bucketPosition -= (diffAngle + bucketAngleDiff) / MathUtility.FastAbs(maxBucketAngle - minBucketAngle);
 	}
 }
 
