@@ -388,12 +388,12 @@ public class ExcavatorLoaderControl : VehicleBehaviour
 	}
 
 
-	float Get2DAngle(Vector3 v2, Vector3 v1, Transform reference, bool use360Range = true)
+	float Get2DAngle(Vector3 from, Vector3 to, Transform reference, bool use360Range = true)
 	{
-		v1 = reference.InverseTransformVector(v1);
-		v2 = reference.InverseTransformVector(v2);
-		float dotProduct = v1.y * v2.y + v1.z * v2.z;
-		float angle = Mathf.Atan2(v1.y * v2.z - v1.z * v2.y, dotProduct) * Mathf.Rad2Deg;
+		to = reference.InverseTransformVector(to);
+		from = reference.InverseTransformVector(from);
+		float dotProduct = to.y * from.y + to.z * from.z;
+		float angle = Mathf.Atan2(to.y * from.z - to.z * from.y, dotProduct) * Mathf.Rad2Deg;
 		if (use360Range) angle = MathUtility.ClampAngle360(angle);
 		return angle;
 	}
