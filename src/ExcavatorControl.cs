@@ -367,7 +367,6 @@ public class ExcavatorLoaderControl : VehicleBehaviour
 
 	void EnableAutoLevelling()
 	{
-		Vector3 boomStart = boomJoint.thisAnchor.position;
 		Vector3 bucketEnd = rearBucketJoint.otherAnchor.position;
 		Vector3 boomSpace = boomJoint.otherAnchor.InverseTransformPoint(bucketEnd);
 		m_autoLevellingHeight = boomSpace.y;
